@@ -1,0 +1,27 @@
+using Xamarin.Forms;
+
+using TorteTra.Core.Model;
+
+namespace TorteTra
+{
+	public class NewsTemplateSelector: DataTemplateSelector
+	{
+		public DataTemplate imageNotNullTemplate { get; set; }
+		public DataTemplate imageNullTemplate { get; set; }
+
+		/// <summary>
+		/// The item must be a News object, or the cast throws. A null or empty image selects the
+		/// text-only layout.
+		/// </summary>
+		protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
+		{
+			var buyandsell = (News)item;
+			if (string.IsNullOrEmpty(buyandsell.image))
+			{
+				return imageNullTemplate;
+			}
+			return imageNotNullTemplate;
+
+		}
+	}
+}
