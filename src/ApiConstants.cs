@@ -1,4 +1,3 @@
-using TorteTra.Core.Model;
 
 namespace TorteTra
 {

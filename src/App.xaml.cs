@@ -68,7 +68,7 @@ namespace TorteTra
 
         /// <summary>
         /// Rebuilds the category tree from the flat table: each parent gets the rows whose parentId
-        /// equals its id, while child rows also stay in the top-level list.
+        /// equals its id, and only rows without a parentId make the top-level list.
         /// </summary>
         private void getCategoryList()
         {
@@ -98,7 +98,7 @@ namespace TorteTra
                     };
                     categoryList.Add(cat1);
                 }
-                else
+                else if (category.parentId == null)
                 {
                     var cat = new Category()
                     {

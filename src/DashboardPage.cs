@@ -10,7 +10,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using TorteTra.Android.Database;
 using Newtonsoft.Json;
 
 namespace TorteTra

@@ -1,6 +1,4 @@
 using System;
-using Android.Content;
-using Android.Graphics;
 
 namespace TorteTra
 {

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-using TorteTra.Core.Model;
 
 namespace TorteTra
 {

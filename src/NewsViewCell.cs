@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-using TorteTra.Core.Model;
 
 namespace TorteTra
 {
@@ -15,7 +14,7 @@ namespace TorteTra
         {
             // newsTitleWith is computed but never read in this constructor.
             double screenWidth = GetHeightWidthHelper.getScreenWidth();
-            double newsTitleWith = GetHeightWidthHelper.pxToDp(screenWidth);
+            double newsTitleWith = GetHeightWidthHelper.pxToDp((int)screenWidth);
 
 
             /******************************************
