@@ -151,6 +151,7 @@ namespace NewsServer
                 }
             }
             builder.WebHost.UseUrls(urls);
+            builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
             // Absolute-form proxy requests: take the host from the request line.
             builder.WebHost.ConfigureKestrel(kestrel => kestrel.AllowHostHeaderOverride = true);
 
