@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using Android.Content;
 using Android.Graphics;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TorteTra.Droid.DependencyService.ISharedPrefs_droid))]
 namespace TorteTra.Droid.DependencyService
 {
     /// <summary>
