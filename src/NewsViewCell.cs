@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 
-
 namespace TorteTra
 {
     public class NewsViewCell : ViewCell
