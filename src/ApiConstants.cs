@@ -1,4 +1,3 @@
-
 namespace TorteTra
 {
     public class ApiConstants
