@@ -288,13 +288,15 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 0x40000000
+        OneShot = 0x40000000,
+        UpdateCurrent = 0x08000000
     }
 
     /// <summary>
     /// An intent that the phone sends later for the app. As on Android, asking again for the same
     /// request code and an equal intent (same target, action and data; extras do not count) gives
-    /// the existing one, with its first extras. A OneShot one is cancelled once sent.
+    /// the existing one, with its first extras unless UpdateCurrent replaces them. A OneShot one is
+    /// cancelled once sent.
     /// </summary>
     public sealed class PendingIntent
     {
@@ -320,6 +322,10 @@ namespace Android.App
                 PendingIntent existing = Phone.pendingIntents.Find(p => p.requestCode == requestCode && p.Intent.FilterEquals(intent));
                 if (existing != null)
                 {
+                    if ((flags & PendingIntentFlags.UpdateCurrent) != 0)
+                    {
+                        existing.Intent.ReplaceExtras(intent);
+                    }
                     return existing;
                 }
                 var created = new PendingIntent(requestCode, new Intent(intent), flags);

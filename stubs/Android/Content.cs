@@ -183,6 +183,15 @@ namespace Android.Content
             return extras.TryGetValue(name, out object value) ? value as Intent : null;
         }
 
+        internal void ReplaceExtras(Intent src)
+        {
+            extras.Clear();
+            foreach (var pair in src.extras)
+            {
+                extras[pair.Key] = pair.Value;
+            }
+        }
+
         public static Intent CreateChooser(Intent target, string title)
         {
             return new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);

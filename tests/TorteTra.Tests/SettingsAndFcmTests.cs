@@ -90,6 +90,18 @@ namespace TorteTra.Tests
             device.Run(pushOf("999", 8));
             Assert.Contains("! toast: Error loading news.", device.Run("open 8"));
             Assert.Contains("[Facebook] [Twitter] [Settings]", screen);
+
+            // Each alert opens its own story, and one that replaces an alert opens the later story.
+            device.Run(pushOf("5", 9));
+            device.Run(pushOf("6", 10));
+            device.Run(pushOf("1", 11));
+            device.Run(pushOf("2", 11));
+            foreach (var opened in new[] { new[] { "10", "6" }, new[] { "9", "5" }, new[] { "11", "2" } })
+            {
+                device.Run("open " + opened[0]);
+                Assert.Equal(portal.Data.news.Single(n => n.id == opened[1]).title, lines.Skip(1).First());
+                device.Run("back");
+            }
         }
     }
 }

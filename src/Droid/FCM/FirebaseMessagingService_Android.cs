@@ -48,9 +48,9 @@ namespace TorteTra.Droid.FCM
                     Intent intent = new Intent(this, typeof(NewsDetailActivity));
                     intent.AddFlags(ActivityFlags.NewTask);
                     intent.PutExtra("newsId", notificationResponse.newsId);
-                    // Request code 0 with OneShot gives all alerts the same PendingIntent
-                    // identity, so the newsId extra can come from a different alert.
-                    PendingIntent pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+                    // Each alert gets its own PendingIntent; one that replaces an alert with the
+                    // same notificationId takes its newsId extra.
+                    PendingIntent pendingIntent = PendingIntent.GetActivity(this, notificationResponse.notificationId, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
                     // send_date is parsed in the device culture and treated as local time before
                     // conversion to UTC.
