@@ -114,10 +114,7 @@ namespace Android.Content
             Component = other.Component;
             Flags = other.Flags;
             categories.AddRange(other.categories);
-            foreach (var pair in other.extras)
-            {
-                extras[pair.Key] = pair.Value;
-            }
+            ReplaceExtras(other);
         }
 
         internal string Action { get; set; }
