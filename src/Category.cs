@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using SQLite;
 using System.Collections.Generic;
 
@@ -23,10 +24,10 @@ namespace TorteTra
 
         /// <summary>
         /// Not stored; the hierarchy is rebuilt from parentId and hasChild each time the cache is
-        /// read.
+        /// read. A null list in the server's reply leaves it empty.
         /// </summary>
-        [Ignore]
-        public List<Category> child { get; set; }
+        [Ignore, JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
+        public List<Category> child { get; set; } = new List<Category>();
 
         public bool hasChild { get; set; }
 

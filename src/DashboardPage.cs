@@ -69,20 +69,20 @@ namespace TorteTra
             ToolbarItem fbItem = new Xamarin.Forms.ToolbarItem
             {
                 Text = "Facebook",
-                Icon = Device.OnPlatform("images/", "ic_fb.png", null),
+                Icon = Device.OnPlatform("images/ic_fb.png", "ic_fb.png", null),
                 Order = ToolbarItemOrder.Primary
             };
             ToolbarItem twitterItem = new Xamarin.Forms.ToolbarItem
             {
                 Text = "Twitter",
-                Icon = Device.OnPlatform("images/", "ic_twitter.png", null),
+                Icon = Device.OnPlatform("images/ic_twitter.png", "ic_twitter.png", null),
                 Order = ToolbarItemOrder.Primary
             };
 
             ToolbarItem settingItem = new Xamarin.Forms.ToolbarItem
             {
                 Text = "Settings",
-                Icon = Device.OnPlatform("images/", "ic_action_settings.png", null),
+                Icon = Device.OnPlatform("images/ic_action_settings.png", "ic_action_settings.png", null),
                 Order = ToolbarItemOrder.Primary
             };
 
@@ -240,7 +240,7 @@ namespace TorteTra
                         {
                             new Image
                             {
-                                Source = Device.OnPlatform("images/", "ic_no_net_white.png", null),
+                                Source = Device.OnPlatform("images/ic_no_net_white.png", "ic_no_net_white.png", null),
                                 Aspect=Aspect.AspectFit,
                                 HeightRequest = Device.OnPlatform(30,30,0),
                                 WidthRequest = Device.OnPlatform(30,30,0)
@@ -285,7 +285,7 @@ namespace TorteTra
                 }
                 ((ListView)sender).SelectedItem = null;
             };
-            if (newsList == null)
+            if (newsList.Count == 0)
             {
                 newsListView.Footer = new StackLayout()
                 {
@@ -351,8 +351,8 @@ namespace TorteTra
                     FadeAnimationEnabled = true,
                     RetryDelay = 2000,
                     RetryCount = 2,
-                    LoadingPlaceholder = Device.OnPlatform("images/", "no_img.png", null),
-                    ErrorPlaceholder = Device.OnPlatform("images/", "error.png", null)
+                    LoadingPlaceholder = Device.OnPlatform("images/noimg.png", "no_img.png", null),
+                    ErrorPlaceholder = Device.OnPlatform("images/noimg.png", "error.png", null)
                 };
 
                 var layout = new StackLayout

@@ -475,8 +475,6 @@ namespace TorteTra
 
             foreach (var catList in categoryList)
             {
-                // A null child list throws here, which the caller turns into the server error
-                // screen after the table has already been cleared.
                 if (catList.child.Count <= 0)
                 {
                     var category = new Category

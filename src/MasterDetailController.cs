@@ -14,6 +14,8 @@ namespace TorteTra
     {
         private static String TAG = "MasterDetailController";
         private List<News> latestNewsList;
+        private Action<NewsListPage, String> onDashboardTapped;
+        private Action<NavigationDrawerPage, Category> onNewsTypeTapped, onSubNewsTypeTapped;
 
         public MasterDetailController(List<Category> categoryList, List<BannerImage> bannerList, String facebookMedia
             ,String twitterMedia, List<News> latestNews)
@@ -44,7 +46,8 @@ namespace TorteTra
                    };
             
 
-            MessagingCenter.Subscribe<NewsListPage, String>(this, "Dashboard Tapped", (arg1, arg2) =>
+            // The tap handlers are subscribed in OnAppearing and removed in OnDisappearing.
+            onDashboardTapped = (arg1, arg2) =>
             {
                 // A new dashboard is built on every tap, using the latest refreshed news rather
                 // than the startup list.
@@ -55,9 +58,9 @@ namespace TorteTra
                 };
                 // Closes the drawer after switching the detail page.
                 IsPresented = false;
-            });
+            };
             // Both the category and subcategory taps open a news list for the tapped Category.
-            MessagingCenter.Subscribe<NavigationDrawerPage, Category>(this, "newsType Tapped", (arg1, arg2) =>
+            onNewsTypeTapped = (arg1, arg2) =>
             {
                 Detail = new NavigationPage(new NewsListPage(arg2))
                 {
@@ -65,8 +68,8 @@ namespace TorteTra
                     BarTextColor = Color.White
                 };
                 IsPresented = false;
-            });
-            MessagingCenter.Subscribe<NavigationDrawerPage, Category>(this, "subNewsType Tapped", (arg1, arg2) =>
+            };
+            onSubNewsTypeTapped = (arg1, arg2) =>
             {
                 Detail = new NavigationPage(new NewsListPage(arg2))
                 {
@@ -74,7 +77,7 @@ namespace TorteTra
                     BarTextColor = Color.White
                 };
                 IsPresented = false;
-            });
+            };
 
             // Pages can toggle the drawer swipe gesture, for example while a horizontal gesture is
             // in use.
@@ -100,8 +103,11 @@ namespace TorteTra
         {
             AppLog.writeLog(TAG, "onAppearing");
             base.OnAppearing();
-            // Only the gesture subscriptions are repeated here. The tap subscriptions are made
-            // once, in the constructor.
+            // The gesture subscriptions repeat the constructor's. The tap subscriptions are made
+            // here only, so they come back whenever the page appears again.
+            MessagingCenter.Subscribe(this, "Dashboard Tapped", onDashboardTapped);
+            MessagingCenter.Subscribe(this, "newsType Tapped", onNewsTypeTapped);
+            MessagingCenter.Subscribe(this, "subNewsType Tapped", onSubNewsTypeTapped);
             MessagingCenter.Subscribe<String>(this, "IsGestureEnabled_False", arg =>
             {
                 IsGestureEnabled = false;

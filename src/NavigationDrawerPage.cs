@@ -72,14 +72,14 @@ namespace TorteTra
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 WidthRequest = (double)logoSize * (Math.Ceiling(janaClear1Ratio)),
                 HeightRequest = (double)logoSize,
-                Source = Device.OnPlatform("images/", "logo.png", null),
+                Source = Device.OnPlatform("images/logo.png", "logo.png", null),
                 Aspect = Aspect.AspectFit
             };
 
             var janaClear2logo = new Image
             {
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
-                Source = Device.OnPlatform("images/", "jana.png", null),
+                Source = Device.OnPlatform("images/jana.png", "jana.png", null),
                 Aspect = Aspect.AspectFill
             };
 
@@ -159,7 +159,7 @@ namespace TorteTra
                         {
                             HorizontalOptions = LayoutOptions.EndAndExpand,
                             VerticalOptions = LayoutOptions.Center,
-                            Source = Device.OnPlatform("images/", "ic_expand_arrow.png", null),
+                            Source = Device.OnPlatform("images/ic_expand_arrow.png", "ic_expand_arrow.png", null),
                             Aspect = Aspect.AspectFit
                         };
                         postStack.Children.Add(childArrow);
@@ -357,8 +357,12 @@ namespace TorteTra
             MessagingCenter.Subscribe<NewsListPage, string>(this, "Dashboard Tapped", (arg1, arg2) =>
             {
                 // Rebuilds the whole drawer, which drops any highlight or open panel. The tracking
-                // lists are not cleared, so they gain another set of views on each rebuild, and
-                // the reset loops then also walk views no longer on screen.
+                // lists are cleared first, so they hold only the views on screen.
+                postStackLayoutList.Clear();
+                postLabelList.Clear();
+                subPostStackLayoutList.Clear();
+                subPostLabelList.Clear();
+                childStackLayoutList.Clear();
                 initUi();
             });
         }

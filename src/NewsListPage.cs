@@ -69,7 +69,7 @@ namespace TorteTra
                 Order = ToolbarItemOrder.Primary,
                 Icon = Device.OnPlatform<string>
                         (
-                            "images/",
+                            "images/ic_home.png",
                             "ic_home.png",
                             null
                         )
@@ -179,7 +179,7 @@ namespace TorteTra
                         Children = {
                             new Image {
                                 Source = Device.OnPlatform<string>(
-                                "images/",
+                                "images/ic_no_net_white.png",
                                 "ic_no_net_white.png",
                                 null),
                                 Aspect = Aspect.AspectFit,
@@ -303,7 +303,7 @@ namespace TorteTra
 
         /// <summary>
         /// Refresh and first load start again from offset 0, and each later call moves on by 10, so
-        /// offset is always the start of the page just asked for.
+        /// offset is always the start of the page just asked for. A page that fails moves it back.
         /// </summary>
         private void getPost(bool isRefreshed, bool firstLoad)
         {
@@ -571,10 +571,14 @@ namespace TorteTra
                     else
                     {
                         // A failed status only shows an error screen on first load; refresh and
-                        // paging fail without a message.
+                        // paging fail without a message, and a failed page is asked for again.
                         if (firstLoad)
                         {
                             serverErrorUi();
+                        }
+                        else if (!isRefreshed)
+                        {
+                            offset = offset - 10;
                         }
                     }
                 }
@@ -592,6 +596,7 @@ namespace TorteTra
                         }
                         else
                         {
+                            offset = offset - 10;
                             ShowToastHelper.showToast("Error loading news.");
                         }
                     }
@@ -611,6 +616,7 @@ namespace TorteTra
                     }
                     else
                     {
+                        offset = offset - 10;
                         ShowToastHelper.showToast("Error loading news.");
                     }
                 }

@@ -143,8 +143,9 @@ namespace TorteTra
             var data = this.BindingContext as News;
             if (data == null)
             {
-                // A binding context that is not News, including null, leaves the old text in place
-                // and skips the base call.
+                // A binding context that is not News, including null, leaves the labels' text in
+                // place but still reaches the child views and their bindings.
+                base.OnBindingContextChanged();
                 return;
             }
             titleLabel.Text = data.title;

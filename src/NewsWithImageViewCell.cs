@@ -29,8 +29,8 @@ namespace TorteTra
                 Aspect = Aspect.AspectFill,
                 BackgroundColor = Color.FromHex("efefef"),
                 DownsampleToViewSize = true,
-                LoadingPlaceholder = Device.OnPlatform("images/", "no_img.png", null),
-                ErrorPlaceholder = Device.OnPlatform("images/", "error.png", null)
+                LoadingPlaceholder = Device.OnPlatform("images/noimg.png", "no_img.png", null),
+                ErrorPlaceholder = Device.OnPlatform("images/noimg.png", "error.png", null)
             };
             thumbImage.SetBinding(CachedImage.SourceProperty, "thumbimage");
 

@@ -26,6 +26,30 @@ namespace TorteTra.Tests
         }
 
         [Fact]
+        public void onlineLaunchTakesACategoryWithoutAChildList()
+        {
+            var world = portal.Data.categories[0];
+            var children = world.child;
+            world.child = null;
+            try
+            {
+                launch();
+
+                Assert.Contains("[Facebook] [Twitter] [Settings]", screen);
+                var dbHelper = new DatabaseHelper();
+                Assert.Equal(6, dbHelper.getCategory().Count);
+                dbHelper.closeDataBase();
+                device.Run("drawer");
+                device.Run("tap World");
+                Assert.Contains("== World ==", lines);
+            }
+            finally
+            {
+                world.child = children;
+            }
+        }
+
+        [Fact]
         public void loaderWithoutNetworkShowsTheErrorAndReloadGoesOn()
         {
             launch(online: false);
