@@ -15,7 +15,7 @@ namespace TorteTra
         private static String TAG = "MasterDetailController";
         private List<News> latestNewsList;
         private Action<NewsListPage, String> onDashboardTapped;
-        private Action<NavigationDrawerPage, Category> onNewsTypeTapped, onSubNewsTypeTapped;
+        private Action<NavigationDrawerPage, Category> onNewsTypeTapped;
 
         public MasterDetailController(List<Category> categoryList, List<BannerImage> bannerList, String facebookMedia
             ,String twitterMedia, List<News> latestNews)
@@ -69,15 +69,6 @@ namespace TorteTra
                 };
                 IsPresented = false;
             };
-            onSubNewsTypeTapped = (arg1, arg2) =>
-            {
-                Detail = new NavigationPage(new NewsListPage(arg2))
-                {
-                    BarBackgroundColor = Color.FromHex("1296AB"),
-                    BarTextColor = Color.White
-                };
-                IsPresented = false;
-            };
 
             // Pages can toggle the drawer swipe gesture, for example while a horizontal gesture is
             // in use.
@@ -107,7 +98,7 @@ namespace TorteTra
             // here only, so they come back whenever the page appears again.
             MessagingCenter.Subscribe(this, "Dashboard Tapped", onDashboardTapped);
             MessagingCenter.Subscribe(this, "newsType Tapped", onNewsTypeTapped);
-            MessagingCenter.Subscribe(this, "subNewsType Tapped", onSubNewsTypeTapped);
+            MessagingCenter.Subscribe(this, "subNewsType Tapped", onNewsTypeTapped);
             MessagingCenter.Subscribe<String>(this, "IsGestureEnabled_False", arg =>
             {
                 IsGestureEnabled = false;
