@@ -72,15 +72,15 @@ namespace TorteTra
         /// </summary>
         private void getCategoryList()
         {
-            var categorySressionList = dbHelper.getCategory();
-            foreach (Category category in categorySressionList)
+            var storedCategoryList = dbHelper.getCategory();
+            foreach (Category category in storedCategoryList)
             {
                 // Children are searched only when hasChild is set; a row with children but
                 // hasChild false gets an empty child list.
                 if (category.hasChild == true)
                 {
                     var childlist = new System.Collections.Generic.List<Category>();
-                    foreach (Category cat in categorySressionList)
+                    foreach (Category cat in storedCategoryList)
                     {
                         if (category.id.Equals(cat.parentId))
                         {
@@ -88,7 +88,7 @@ namespace TorteTra
                         }
                     }
 
-                    var cat1 = new Category()
+                    var parentCategory = new Category()
                     {
                         id = category.id,
                         term_id = category.term_id,
@@ -96,7 +96,7 @@ namespace TorteTra
                         nepalias_en = category.nepalias_en,
                         child = childlist
                     };
-                    categoryList.Add(cat1);
+                    categoryList.Add(parentCategory);
                 }
                 else if (category.parentId == null)
                 {

@@ -329,7 +329,7 @@ namespace TorteTra
             // Banner height is three quarters of the width; a 360 dp wide screen gives 270 dp.
             double imageHeight = 0.75 * screenWidth;
 
-            DataTemplate dataTemp = new DataTemplate(() =>
+            DataTemplate bannerTemplate = new DataTemplate(() =>
             {
                 var content = new Grid();
                 content.RowSpacing = 0;
@@ -403,7 +403,7 @@ namespace TorteTra
             {
                 Position = 0,
                 HeightRequest = imageHeight,
-                ItemTemplate = dataTemp,
+                ItemTemplate = bannerTemplate,
                 ItemsSource = bannerList,
                 ShowArrows = true,
                 ShowIndicators = true,
@@ -436,13 +436,13 @@ namespace TorteTra
             noNetHeaderStack.IsVisible = false;
 
         }
-        private void getNewsList(bool v)
+        private void getNewsList(bool isRefreshed)
         {
-            GetResponseController gController = new GetResponseController(new HttpServerConnectorDto
+            GetResponseController responseController = new GetResponseController(new HttpServerConnectorDto
             {
                 urlToConnect = ApiConstants.URL_GET_LATEST_NEWS
             }, this);
-            gController.connectWithServer();
+            responseController.connectWithServer();
         }
 
         /// <summary>
@@ -472,11 +472,11 @@ namespace TorteTra
                     int j = 0;
                     try
                     {
-                        foreach (var new1 in newsList)
+                        foreach (var news in newsList)
                         {
                             if (j < 5)
                             {
-                                dataList.Add(new1);
+                                dataList.Add(news);
                             }
                             j++;
 
@@ -593,13 +593,13 @@ namespace TorteTra
             newsListView.IsRefreshing = false;
             try
             {
-                NewsResponse latestNewsList = JsonConvert.DeserializeObject<NewsResponse>(response);
-                if (latestNewsList != null)
+                NewsResponse newsResponse = JsonConvert.DeserializeObject<NewsResponse>(response);
+                if (newsResponse != null)
                 {
                     // This local list hides the field of the same name; the field is replaced
                     // separately below.
                     List<News> newsList = new List<News>();
-                    newsList = latestNewsList.data;
+                    newsList = newsResponse.data;
                     if (newsList.Count > 0)
                     {
                         // A fresh collection is built and set as ItemsSource, so the old items are

@@ -473,16 +473,16 @@ namespace TorteTra
                 dbHelper.truncateCategoryTable();
             }
 
-            foreach (var catList in categoryList)
+            foreach (var topCategory in categoryList)
             {
-                if (catList.child.Count <= 0)
+                if (topCategory.child.Count <= 0)
                 {
                     var category = new Category
                     {
-                        id = catList.id,
-                        slug = catList.slug,
-                        term_id = catList.term_id,
-                        nepalias_en = catList.nepalias_en,
+                        id = topCategory.id,
+                        slug = topCategory.slug,
+                        term_id = topCategory.term_id,
+                        nepalias_en = topCategory.nepalias_en,
                         hasChild = false,
                         parentId = null
                     };
@@ -493,10 +493,10 @@ namespace TorteTra
                 {
                     var category = new Category
                     {
-                        id = catList.id,
-                        slug = catList.slug,
-                        term_id = catList.term_id,
-                        nepalias_en = catList.nepalias_en,
+                        id = topCategory.id,
+                        slug = topCategory.slug,
+                        term_id = topCategory.term_id,
+                        nepalias_en = topCategory.nepalias_en,
                         hasChild = true,
                         parentId = null
                     };
@@ -504,7 +504,7 @@ namespace TorteTra
                     //store parent category into db
                     dbHelper.insertIntoCategoryTable(category);
 
-                    foreach (Category child in catList.child)
+                    foreach (Category child in topCategory.child)
                     {
                         var childCategory = new Category();
                         childCategory.id = child.id;
@@ -512,7 +512,7 @@ namespace TorteTra
                         childCategory.term_id = child.term_id;
                         childCategory.nepalias_en = child.nepalias_en;
                         childCategory.hasChild = false;
-                        childCategory.parentId = catList.id;
+                        childCategory.parentId = topCategory.id;
 
                         //category childs store into db
                         dbHelper.insertIntoCategoryTable(childCategory);

@@ -47,7 +47,7 @@ namespace TorteTra
             
 
             // The tap handlers are subscribed in OnAppearing and removed in OnDisappearing.
-            onDashboardTapped = (arg1, arg2) =>
+            onDashboardTapped = (sender, text) =>
             {
                 // A new dashboard is built on every tap, using the latest refreshed news rather
                 // than the startup list.
@@ -60,9 +60,9 @@ namespace TorteTra
                 IsPresented = false;
             };
             // Both the category and subcategory taps open a news list for the tapped Category.
-            onNewsTypeTapped = (arg1, arg2) =>
+            onNewsTypeTapped = (sender, category) =>
             {
-                Detail = new NavigationPage(new NewsListPage(arg2))
+                Detail = new NavigationPage(new NewsListPage(category))
                 {
                     BarBackgroundColor = Color.FromHex("1296AB"),
                     BarTextColor = Color.White

@@ -56,7 +56,7 @@ namespace TorteTra
                 logoSize = 80;
             }
 
-            var rightStack = new StackLayout
+            var categoryStack = new StackLayout
             {
                 Padding = new Thickness(0, 8, 0, 10),
                 Spacing = 0
@@ -89,7 +89,7 @@ namespace TorteTra
                 HeightRequest = 10
             };
 
-            var childStack = new StackLayout
+            var headerStack = new StackLayout
             {
                 Padding = new Thickness(0),
                 Spacing = 0,
@@ -164,13 +164,13 @@ namespace TorteTra
                         };
                         postStack.Children.Add(childArrow);
                     }
-                    rightStack.Children.Add(propertyStack);
+                    categoryStack.Children.Add(propertyStack);
                     postStackLayoutList.Add(postStack);
                     postLabelList.Add(postLabel);
                     // One hidden panel per shown category, even an empty one, so
                     // childStackLayoutList keeps one entry per row and can be searched by
                     // reference when toggling.
-                    var childLayoutList = new StackLayout
+                    var childLayout = new StackLayout
                     {
                         Padding = new Thickness(0),
                         IsVisible = false
@@ -218,7 +218,7 @@ namespace TorteTra
                             };
                             subPostLabelList.Add(subpostLabel);
                             subPostStackLayoutList.Add(subpostStack);
-                            childLayoutList.Children.Add(propertyStackLayout);
+                            childLayout.Children.Add(propertyStackLayout);
                             // Clears every subcategory background, then marks only the tapped one;
                             // the reference comparison relies on each stack instance being
                             // distinct.
@@ -260,10 +260,10 @@ namespace TorteTra
                             subpostStack.GestureRecognizers.Add(subPostGesture);
                         }
                     }
-                    childStackLayoutList.Add(childLayoutList);
-                    rightStack.Children.Add(childLayoutList);
+                    childStackLayoutList.Add(childLayout);
+                    categoryStack.Children.Add(childLayout);
                     // The closure captures this iteration's newsType, postStack, postLabel and
-                    // childLayoutList, so each row acts on its own views.
+                    // childLayout, so each row acts on its own views.
                     postGesture.Tapped += (sender, e) =>
                     {
                         // Leaf categories are highlighted in the same way as subcategories,
@@ -310,9 +310,9 @@ namespace TorteTra
                             // other panel is closed, so at most one is open.
                             foreach (StackLayout postLayout in childStackLayoutList)
                             {
-                                if (childLayoutList.Equals(postLayout))
+                                if (childLayout.Equals(postLayout))
                                 {
-                                    childLayoutList.IsVisible = !childLayoutList.IsVisible;
+                                    childLayout.IsVisible = !childLayout.IsVisible;
                                 }
                                 else
                                 {
@@ -336,10 +336,10 @@ namespace TorteTra
                 Spacing = 0,
                 Padding = new Thickness(0),
                 Children = {
-                    childStack,
+                    headerStack,
                     new ScrollView
                     {
-                        Content = rightStack
+                        Content = categoryStack
                     }
                 }
             };

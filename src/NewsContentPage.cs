@@ -78,19 +78,19 @@ namespace TorteTra
             }
 
             // Tablets get larger text than phones across all four sizes.
-            int titleFontSize, authorFontSize, contentFontSize, headerFontSize;
+            int titleFontSize, dateFontSize, contentFontSize, headerFontSize;
 
             if (Device.Idiom == TargetIdiom.Tablet)
             {
                 titleFontSize = 30;
-                authorFontSize = 16;
+                dateFontSize = 16;
                 contentFontSize = 24;
                 headerFontSize = 22;
             }
             else
             {
                 titleFontSize = 26;
-                authorFontSize = 12;
+                dateFontSize = 12;
                 contentFontSize = 18;
                 headerFontSize = 20;
             }
@@ -103,11 +103,11 @@ namespace TorteTra
                 FontSize = titleFontSize,
             };
 
-            Label authorLabel = new Label
+            Label dateLabel = new Label
             {
                 VerticalTextAlignment = TextAlignment.Center,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                FontSize = authorFontSize,
+                FontSize = dateFontSize,
                 TextColor = Color.FromHex("212121"),
                 Text = news.created,
             };
@@ -201,20 +201,20 @@ namespace TorteTra
             };
 
             // An empty 24-unit spacer between the browser button and the related section.
-            StackLayout listStackView = new StackLayout
+            StackLayout spacerStack = new StackLayout
             {
                 HeightRequest = 24,
             };
 
-            StackLayout authorStack = new StackLayout
+            StackLayout dateStack = new StackLayout
             {
                 Padding = new Thickness(0, 8, 0, 8),
                 Children = {
-                    authorLabel
+                    dateLabel
                 }
             };
 
-            Button shareBtn = new Button
+            Button browserButton = new Button
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Text = "View news in website",
@@ -227,27 +227,27 @@ namespace TorteTra
 
             // Reads the field when tapped, so after a related story is picked it opens that
             // story's url.
-            shareBtn.Clicked += (sender, e) =>
+            browserButton.Clicked += (sender, e) =>
             {
                 ShareContentHelper.OpenInBrowser(news.url);
             };
 
-            StackLayout stackView = new StackLayout
+            StackLayout browserButtonStack = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Padding = new Thickness(0, 16, 0, 8),
                 Children = {
-                    shareBtn
+                    browserButton
                 }
             };
 
             // The order here is the order on screen: title, date, body, browser button, spacer,
             // rule, heading, rule.
             contentStack.Children.Add(titleLabel);
-            contentStack.Children.Add(authorStack);
+            contentStack.Children.Add(dateStack);
             contentStack.Children.Add(contentLabel);
-            contentStack.Children.Add(stackView);
-            contentStack.Children.Add(listStackView);
+            contentStack.Children.Add(browserButtonStack);
+            contentStack.Children.Add(spacerStack);
             contentStack.Children.Add(headerBox);
             contentStack.Children.Add(relatedLabel);
             contentStack.Children.Add(headerBox2);

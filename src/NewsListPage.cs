@@ -388,7 +388,7 @@ namespace TorteTra
             }
         }
 
-        private void newNewsUi()
+        private void noNewsUi()
         {
             StackLayout noNewsStack = new StackLayout
             {
@@ -560,7 +560,7 @@ namespace TorteTra
                         {
                             // An empty page swaps the whole content for the "no news" text, even
                             // when paging.
-                            newNewsUi();
+                            noNewsUi();
                         }
 
                         if (isRefreshed)
@@ -661,7 +661,7 @@ namespace TorteTra
 
                 // A new copy is built so created holds the converted date and newsBrief is filled
                 // from the body.
-                News note = new News
+                News news = new News
                 {
                     id = latestNews.id,
                     url = latestNews.url,
@@ -674,7 +674,7 @@ namespace TorteTra
                     newsBrief = ReplaceHtmlTagsHelper.removeNewLine(latestNews.body),
             };
 
-                newsList.Add(note);
+                newsList.Add(news);
             }
         }
 

@@ -13,8 +13,8 @@ namespace TorteTra
 		/// </summary>
 		protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
 		{
-			var buyandsell = (News)item;
-			if (string.IsNullOrEmpty(buyandsell.image))
+			var news = (News)item;
+			if (string.IsNullOrEmpty(news.image))
 			{
 				return imageNullTemplate;
 			}

@@ -39,7 +39,7 @@ namespace TorteTra.Droid
 
         private const string READ_PHONE_STATE_PERMISSION = Manifest.Permission.ReadPhoneState;
         private const string GET_ACCOUNTS_PERMISSION = Manifest.Permission.GetAccounts;
-        private const int REQUEST_ID_READ_PHONE_STATE_PERMISSON = 1001;
+        private const int REQUEST_ID_READ_PHONE_STATE_PERMISSION = 1001;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -80,7 +80,7 @@ namespace TorteTra.Droid
         /// Checks ReadPhoneState first and GetAccounts only once ReadPhoneState is granted;
         /// MainActivity opens only when both are granted.
         /// </summary>
-        private void checkPermision()
+        private void checkPermission()
         {
             if (ContextCompat.CheckSelfPermission(this, READ_PHONE_STATE_PERMISSION) != (int)Permission.Granted)
             {
@@ -96,7 +96,7 @@ namespace TorteTra.Droid
                     {
                         // Requests both permissions together, so OnRequestPermissionsResult always
                         // gets two results in the order of the permissions array.
-                        ActivityCompat.RequestPermissions(this, permissions, REQUEST_ID_READ_PHONE_STATE_PERMISSON);
+                        ActivityCompat.RequestPermissions(this, permissions, REQUEST_ID_READ_PHONE_STATE_PERMISSION);
                     }
                 }
                 else
@@ -140,7 +140,7 @@ namespace TorteTra.Droid
                     {
                         // Reuses the same request code and the full permissions array, so the
                         // result handler reads both entries here too.
-                        ActivityCompat.RequestPermissions(this, permissions, REQUEST_ID_READ_PHONE_STATE_PERMISSON);
+                        ActivityCompat.RequestPermissions(this, permissions, REQUEST_ID_READ_PHONE_STATE_PERMISSION);
                     }
                 }
                 else
@@ -188,7 +188,7 @@ namespace TorteTra.Droid
             dialog.SetCancelable(false);
             dialog.SetPositiveButton("OK", delegate (Object senderAlert, DialogClickEventArgs args)
             {
-                ActivityCompat.RequestPermissions(this, permissions, REQUEST_ID_READ_PHONE_STATE_PERMISSON);
+                ActivityCompat.RequestPermissions(this, permissions, REQUEST_ID_READ_PHONE_STATE_PERMISSION);
 
             });
             dialog.SetNegativeButton("Cancel", delegate (Object senderAlert, DialogClickEventArgs args)
@@ -209,7 +209,7 @@ namespace TorteTra.Droid
 
             // The field is private but is read by its class name because it is a const, which is
             // implicitly static.
-            if (requestCode == SplashActivity.REQUEST_ID_READ_PHONE_STATE_PERMISSON)
+            if (requestCode == SplashActivity.REQUEST_ID_READ_PHONE_STATE_PERMISSION)
             {
                 if (grantResults[0] == global::Android.Content.PM.Permission.Granted && grantResults[1] == global::Android.Content.PM.Permission.Granted)
                 {

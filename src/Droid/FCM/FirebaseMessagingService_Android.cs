@@ -58,8 +58,8 @@ namespace TorteTra.Droid.FCM
                     // Seconds from DateTime.MinValue to 1970-01-01, which is 62135596800.
                     // Subtracting it gives Unix time, and ticks / 10000 gives the milliseconds
                     // that SetWhen expects.
-                    var unixTime = (new DateTime(1970, 1, 1) - DateTime.MinValue).TotalSeconds;
-                    long javaTime = (dtSend.AddSeconds(-unixTime).Ticks) / TimeSpan.TicksPerMillisecond;
+                    var epochSeconds = (new DateTime(1970, 1, 1) - DateTime.MinValue).TotalSeconds;
+                    long javaTime = (dtSend.AddSeconds(-epochSeconds).Ticks) / TimeSpan.TicksPerMillisecond;
 
                     var notificationBuilder = new Notification.Builder(this)
                     .SetContentTitle(notificationResponse.title)
