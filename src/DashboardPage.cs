@@ -48,7 +48,6 @@ namespace TorteTra
         {
             bannerList = new ObservableCollection<BannerImage>();
             newsList = new ObservableCollection<News>();
-            this.bannerImageList = new List<BannerImage>();
             this.listener = listener;
             this.bannerImageList = bannerImageList;
             facebookLink = fb;
@@ -376,7 +375,7 @@ namespace TorteTra
                     FontSize = fontSize,
                     VerticalTextAlignment = TextAlignment.Center,
                     TextColor = Color.White,
-                    HeightRequest = ((int)fontSize*2)+6,
+                    HeightRequest = (fontSize * 2) + 6,
                     MaxLines = 2,
                 };
                 layout.Children.Add(title);
@@ -598,8 +597,7 @@ namespace TorteTra
                 {
                     // This local list hides the field of the same name; the field is replaced
                     // separately below.
-                    List<News> newsList = new List<News>();
-                    newsList = newsResponse.data;
+                    List<News> newsList = newsResponse.data;
                     if (newsList.Count > 0)
                     {
                         // A fresh collection is built and set as ItemsSource, so the old items are

@@ -27,7 +27,6 @@ namespace TorteTra
         public NavigationDrawerPage(List<Category> categoryList)
         {
             Title = "TorteTra";
-            this.categoryList = new List<Category>();
             postStackLayoutList = new List<StackLayout>();
             postLabelList = new List<Label>();
             subPostStackLayoutList = new List<StackLayout>();
@@ -35,7 +34,6 @@ namespace TorteTra
             childStackLayoutList = new List<StackLayout>();
             postSelectorList = new List<BoxView>();
             subPostSelectorList = new List<BoxView>();
-            // Replaces the empty list created above, so the page reads from the caller's list.
             this.categoryList = categoryList;
             initUi();
         }
@@ -65,13 +63,13 @@ namespace TorteTra
             // The width-to-height ratio of the logo is derived from two pixel sizes put through
             // pxToDp, 1000 over 407, about 2.46 before rounding.
             int janaClear1Height = GetHeightWidthHelper.pxToDp(407);
-            double janaClear1Ratio = (double)GetHeightWidthHelper.pxToDp(1000) / (double)janaClear1Height;
+            double janaClear1Ratio = (double)GetHeightWidthHelper.pxToDp(1000) / janaClear1Height;
 
             var janaClear1logo = new Image
             {
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
-                WidthRequest = (double)logoSize * (Math.Ceiling(janaClear1Ratio)),
-                HeightRequest = (double)logoSize,
+                WidthRequest = logoSize * Math.Ceiling(janaClear1Ratio),
+                HeightRequest = logoSize,
                 Source = Device.OnPlatform("images/logo.png", "logo.png", null),
                 Aspect = Aspect.AspectFit
             };
@@ -81,12 +79,6 @@ namespace TorteTra
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 Source = Device.OnPlatform("images/jana.png", "jana.png", null),
                 Aspect = Aspect.AspectFill
-            };
-
-            var falgStripBlack = new BoxView
-            {
-                Color = Color.White,
-                HeightRequest = 10
             };
 
             var headerStack = new StackLayout

@@ -72,7 +72,7 @@ namespace TorteTra
 
                     // Height follows the original aspect ratio, e.g. a 1200x800 image on a 360 dp
                     // screen gets 360 * (800 / 1200) = 240 dp.
-                    double height = (screenWidth) * ((double)imageHeight / (double)imageWidth);
+                    double height = screenWidth * ((double)imageHeight / imageWidth);
                     coverImage.HeightRequest = height;
                 };
             }

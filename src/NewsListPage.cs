@@ -535,9 +535,7 @@ namespace TorteTra
                 {
                     if (newsResponse.status.Equals("success", StringComparison.OrdinalIgnoreCase))
                     {
-                        List<News> list = new List<News>();
-
-                        list = newsResponse.data;
+                        List<News> list = newsResponse.data;
                         // totalNews is the server's full count and limits paging in
                         // onItemAppearing.
                         totalNews = newsResponse.count;

@@ -11,11 +11,6 @@ namespace TorteTra
 
         public NewsViewCell()
         {
-            // newsTitleWith is computed but never read in this constructor.
-            double screenWidth = GetHeightWidthHelper.getScreenWidth();
-            double newsTitleWith = GetHeightWidthHelper.pxToDp((int)screenWidth);
-
-
             /******************************************
              *******Stacklayout no image news cell ***
              *******************************************/
@@ -93,20 +88,6 @@ namespace TorteTra
             mDetailStackLayout.VerticalOptions = LayoutOptions.FillAndExpand;
 
             mtitleStackLayout.Children.Add(mDetailStackLayout);
-
-            // This frame is never added to the view, so only titleStackLayout is shown.
-            Frame NewsFrame = new Frame()
-            {
-                Padding = new Thickness(0, 0, 0, 0),
-                HasShadow = false,
-                OutlineColor = Color.FromHex("#ffffff"),
-                Content = new Frame
-                {
-                    Padding = new Thickness(4, 8, 4, 8),
-                    BackgroundColor = Color.White,
-                    Content = mtitleStackLayout,
-                },
-            };
 
 
 

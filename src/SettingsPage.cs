@@ -17,7 +17,7 @@ namespace TorteTra
             this.Title = "  Settings";
             // Device.OnPlatform picks the first path on iOS, the second on Android and nothing
             // elsewhere, so other platforms get a null title icon.
-            NavigationPage.SetTitleIcon(this, (FileImageSource) Device.OnPlatform ("images/bar_logo.png", "ic_logo.png", null));
+            NavigationPage.SetTitleIcon(this, Device.OnPlatform ("images/bar_logo.png", "ic_logo.png", null));
 
 
             // Tablets get larger text. Phone and tablet sizes are chosen separately for the
