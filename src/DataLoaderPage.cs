@@ -32,7 +32,7 @@ namespace TorteTra
         //For error UI
         private Button reloadButton;
 
-        //data oad from different api URL
+        //data load from different api URL
         private Api selectedApi;
         
         private List<Category> categoryList;

@@ -3,11 +3,10 @@ namespace TorteTra
 {
     public interface IProgressDialog
     {
-        /**
-         *
-         * @return Created progress dialog object. Returned object must be passed in
-         * {@linktourl <p/>dismissProgressDialog method}
-         */
+        /// <returns>
+        /// Created progress dialog object. Returned object must be passed to
+        /// dismissProgressDialog.
+        /// </returns>
         object showProgressDialog(String message);
 
         /// <summary>
